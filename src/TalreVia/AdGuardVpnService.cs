@@ -1,14 +1,14 @@
 using System;
 using System.ServiceProcess;
 using System.Threading;
-using AdGuard.Utils.Common;
-using AdGuard.Utils.Files;
-using AdGuard.Utils.Logging;
-using AdGuard.Utils.Threading;
-using AdGuardVpn.Commons.Application;
-using AdGuardVpn.Commons.Settings;
-using AdGuardVpn.Service;
-using AdGuardVpn.Service.Messages;
+using SolleNix.Utils.Common;
+using SolleNix.Utils.Files;
+using SolleNix.Utils.Logging;
+using SolleNix.Utils.Threading;
+using SolleNixVpn.Commons.Application;
+using SolleNixVpn.Commons.Settings;
+using SolleNixVpn.Service;
+using SolleNixVpn.Service.Messages;
 
 namespace TalreVia
 {

@@ -36,7 +36,7 @@ namespace ServiceHosting
 			}
 
 			Logger.Info("Run as Windows service.");
-			ServiceBase.Run(new SolleNixVpnService());
+			ServiceBase.Run(new AdGuardVpnService());
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -118,7 +118,7 @@ namespace ServiceHosting
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static object GetServiceLogDirectory() {
-			return Settings.Locations.ServiceLogDirectory;
+			return Locations.ServiceLogDirectory;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
