@@ -19,6 +19,7 @@ namespace TalreVia
     {
         public AdGuardVpnService()
         {
+            InitializeComponent();
             serviceMainThread = new Thread(InitializeAndStart);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace TalreVia.Tests
@@ -42,6 +43,34 @@ namespace TalreVia.Tests
             Assert.Contains("VPN service core stopped", log);
         }
 
+        [Fact]
+        public void ServiceModeStartsTheCoreAndStopsItOnSigterm()
+        {
+            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
+            string pendingFlagFile = Path.Combine(ExeDirectory, "service.pending");
+            File.Delete(pendingFlagFile);
+
+            Process service = Run("mono-service", "--no-daemon -d:" + ExeDirectory + " -l:" + lockFile + " " + Exe);
+            Stopwatch waited = Stopwatch.StartNew();
+            while (!ReadLog().Contains("AdGuard Service VPN is started"))
+            {
+                Assert.True(waited.Elapsed < TimeSpan.FromSeconds(30), "The service did not start");
+                System.Threading.Thread.Sleep(100);
+            }
+            Run("kill", File.ReadAllText(lockFile).Trim()).WaitForExit();
+            Assert.True(service.WaitForExit(30000));
+
+            Assert.True(File.Exists(pendingFlagFile));
+            string log = ReadLog();
+            foreach (string line in new[] { "Run as Windows service.", "Handling Windows service OnStart command. Args=",
+                "Initializing AdGuard VPN Service", "VPN service core started", "Handling Windows service OnStop command",
+                "Stopping Adguard Windows service", "VPN service core stopped", "Finished stopping Adguard Windows service" })
+            {
+                Assert.Contains(line, log);
+            }
+            File.Delete(lockFile);
+        }
+
         private static Process Run(string fileName, string arguments)
         {
             return Process.Start(new ProcessStartInfo(fileName, arguments)
@@ -54,8 +83,14 @@ namespace TalreVia.Tests
 
         private static string ReadLog()
         {
-            string[] files = Directory.GetFiles(Path.Combine(ExeDirectory, "Logs"), "service_*.log");
-            using (var reader = new StreamReader(new FileStream(Assert.Single(files), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            string logs = Path.Combine(ExeDirectory, "Logs");
+            string file = Directory.Exists(logs) ? Directory.GetFiles(logs, "service_*.log").SingleOrDefault() : null;
+            if (file == null)
+            {
+                return "";
+            }
+
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 return reader.ReadToEnd();
             }
