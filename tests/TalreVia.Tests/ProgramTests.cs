@@ -14,13 +14,13 @@ namespace TalreVia.Tests
     {
         private static readonly string Exe = typeof(AdGuardVpnService).Assembly.Location;
         private static readonly string ExeDirectory = Path.GetDirectoryName(Exe);
+        private static readonly string LogDirectory = Path.Combine(ExeDirectory, "Logs");
 
         public ProgramTests()
         {
-            string logs = Path.Combine(ExeDirectory, "Logs");
-            if (Directory.Exists(logs))
+            if (Directory.Exists(LogDirectory))
             {
-                Directory.Delete(logs, true);
+                Directory.Delete(LogDirectory, true);
             }
         }
 
@@ -83,8 +83,7 @@ namespace TalreVia.Tests
 
         private static string ReadLog()
         {
-            string logs = Path.Combine(ExeDirectory, "Logs");
-            string file = Directory.Exists(logs) ? Directory.GetFiles(logs, "service_*.log").SingleOrDefault() : null;
+            string file = Directory.Exists(LogDirectory) ? Directory.GetFiles(LogDirectory, "service_*.log").SingleOrDefault() : null;
             if (file == null)
             {
                 return "";
