@@ -128,6 +128,8 @@ namespace TalreVia
             {
                 Logger.Warn("Error while stopping service: {0}.", ex);
 
+                serviceInitializedEvent.Set();
+
                 Logger.Flush();
             }
         }
@@ -244,7 +246,7 @@ namespace TalreVia
         private readonly Thread serviceMainThread;             // Thread that starts our service.
         private readonly AutoResetEvent serviceInitializedEvent = new AutoResetEvent(false);    // Whether service was initialized
 
-        private readonly int EMERGENCY_EXIT_SEC;                // Maximum number of seconds until emergency exit.
+        private readonly int EMERGENCY_EXIT_SEC = 10;           // Maximum number of seconds until emergency exit.
         private System.ComponentModel.IContainer components;
 
         #endregion

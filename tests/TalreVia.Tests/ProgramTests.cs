@@ -15,6 +15,7 @@ namespace TalreVia.Tests
         private static readonly string Exe = typeof(AdGuardVpnService).Assembly.Location;
         private static readonly string ExeDirectory = Path.GetDirectoryName(Exe);
         private static readonly string LogDirectory = Path.Combine(ExeDirectory, "Logs");
+        private static readonly string PendingFlagFile = Path.Combine(ExeDirectory, "service.pending");
 
         public ProgramTests()
         {
@@ -46,10 +47,38 @@ namespace TalreVia.Tests
         [Fact]
         public void ServiceModeStartsTheCoreAndStopsItOnSigterm()
         {
-            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
-            string pendingFlagFile = Path.Combine(ExeDirectory, "service.pending");
-            File.Delete(pendingFlagFile);
+            File.Delete(PendingFlagFile);
 
+            string log = RunServiceUntilSigterm();
+
+            Assert.True(File.Exists(PendingFlagFile));
+            foreach (string line in new[] { "Run as Windows service.", "Handling Windows service OnStart command. Args=",
+                "Initializing AdGuard VPN Service", "VPN service core started", "Handling Windows service OnStop command",
+                "Stopping Adguard Windows service", "VPN service core stopped", "Finished stopping Adguard Windows service" })
+            {
+                Assert.Contains(line, log);
+            }
+            Assert.DoesNotContain("Emergency exiting is called", log);
+        }
+
+        [Fact]
+        public void ServiceModeEndsWhenTheFlagFileCannotBeTouched()
+        {
+            File.Delete(PendingFlagFile);
+            Directory.CreateDirectory(PendingFlagFile);
+
+            string log = RunServiceUntilSigterm();
+
+            Directory.Delete(PendingFlagFile);
+            Assert.Contains("Error while stopping service", log);
+        }
+
+        /// <summary>
+        /// Starts the exe under mono-service, stops it with SIGTERM once the core runs, and returns the log
+        /// </summary>
+        private static string RunServiceUntilSigterm()
+        {
+            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
             Process service = Run("mono-service", "--no-daemon -d:" + ExeDirectory + " -l:" + lockFile + " " + Exe);
             Stopwatch waited = Stopwatch.StartNew();
             while (!ReadLog().Contains("AdGuard Service VPN is started"))
@@ -58,17 +87,14 @@ namespace TalreVia.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Run("kill", File.ReadAllText(lockFile).Trim()).WaitForExit();
-            Assert.True(service.WaitForExit(30000));
-
-            Assert.True(File.Exists(pendingFlagFile));
-            string log = ReadLog();
-            foreach (string line in new[] { "Run as Windows service.", "Handling Windows service OnStart command. Args=",
-                "Initializing AdGuard VPN Service", "VPN service core started", "Handling Windows service OnStop command",
-                "Stopping Adguard Windows service", "VPN service core stopped", "Finished stopping Adguard Windows service" })
-            {
-                Assert.Contains(line, log);
-            }
             File.Delete(lockFile);
+            bool exited = service.WaitForExit(30000);
+            if (!exited)
+            {
+                service.Kill();
+            }
+            Assert.True(exited, "The service did not end");
+            return ReadLog();
         }
 
         private static Process Run(string fileName, string arguments)
