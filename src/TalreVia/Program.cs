@@ -71,14 +71,14 @@ namespace ServiceHosting
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static void InitializeLogging() {
-			string logDirectory = (string) GetServiceLogDirectory();
+			string logDirectory = GetServiceLogDirectory();
 			SetCustomListener(new SimpleFileTraceListener("service_{0}", logDirectory, 3));
 			SetLogLevel(LogLevel.Everything);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void WriteConsole(object message) {
-			Console.WriteLine((string)message);
+		internal static void WriteConsole(string message) {
+			Console.WriteLine(message);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -87,8 +87,8 @@ namespace ServiceHosting
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void LogError(object format, object args) {
-			Logger.Error((string)format, (object[])args);
+		internal static void LogError(string format, object[] args) {
+			Logger.Error(format, args);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -107,23 +107,23 @@ namespace ServiceHosting
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static object ReadInput() {
+		internal static string ReadInput() {
 			return Console.ReadLine();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static bool IsNotEqualString(object left, object right) {
-			return (string)left != (string)right;
+		internal static bool IsNotEqualString(string left, string right) {
+			return left != right;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static object GetServiceLogDirectory() {
+		internal static string GetServiceLogDirectory() {
 			return Locations.ServiceLogDirectory;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void SetCustomListener(object listener) {
-			Logger.SetCustomListener((ITraceListener)listener);
+		internal static void SetCustomListener(ITraceListener listener) {
+			Logger.SetCustomListener(listener);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
