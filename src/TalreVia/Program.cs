@@ -11,7 +11,7 @@ using SolleNixVpn.Service;
 
 namespace ServiceHosting
 {
-    internal abstract class ServiceHost
+    internal static class ServiceHost
     {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static void Main(string[] args) {
