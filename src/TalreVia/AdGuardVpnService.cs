@@ -148,7 +148,7 @@ namespace TalreVia
 
                 base.OnStart(args);
 
-                OnLoggerLevelSet(args);
+                SetLoggerLevel(args);
 
                 serviceMainThread.Start();
             }
@@ -199,7 +199,7 @@ namespace TalreVia
             }
         }
 
-        private static void OnLoggerLevelSet(object args)
+        private static void SetLoggerLevel(string[] args)
         {
             if (args != null)
             {
